@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Changshengwan : MonoBehaviour {
+	/// <summary>
+	/// Identifier value set in the inspector.
+	/// </summary>
+	public int Code;
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace SimpleJson
+{
+    /// <summary>
+    /// Enums
+    /// </summary>
+    /// 
+    public enum ValueType
+    {
+        Null,
+        Boolean,
+        Int,
+        Long,
+        Double,
+        String
+    }
+
+    /// <summary>
+    /// Null is 0, and so the default value, in both this enum and ValueType.
+    /// </summary>
+    public enum NodeType
+    {
+        Null,
+        Object,
+        Array,
+        Value
+    }
+}
