@@ -694,4 +694,32 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
     {
         return Direction;
     }
+
+    /// <summary>
+    /// While a sword or shield character is in Attack, each body on layerMask that its AttackRing
+    /// touches is hit once per attack.
+    /// </summary>
+    protected void CheckSlashHits(int layerMask)
+    {
+        if (State != StateEnum.Attack || CharacterType == CharacterTypeEnum.Bow)
+        {
+            return;
+        }
+        foreach (var other in Physics2D.OverlapCircleAll(AttackRing.transform.position, AttackRing.radius * AttackRing.transform.lossyScale.x, layerMask))
+        {
+            if (CurAttackTouchedObjects.Contains(other))
+            {
+                continue;
+            }
+            CurAttackTouchedObjects.Add(other);
+            if (other.tag == "Chest")
+            {
+                other.GetComponent<Chest>().BeAttacked(this, AttackSourceEnum.Slash);
+            }
+            else
+            {
+                other.GetComponent<BaseCharacter>().BeAttacked(this, AttackSourceEnum.Slash);
+            }
+        }
+    }
 }

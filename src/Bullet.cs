@@ -38,6 +38,17 @@ public class Bullet : InGameObject, ICanAttack
     public bool AlwaysFaceToMovingDirection = true;
 
     /// <summary>
+    /// 现在游戏容器里的所有子弹
+    /// </summary>
+    public static List<Bullet> BulletInContainerList
+    {
+        get
+        {
+            return new List<Bullet>(GameManager.Instance.GameContainer.GetComponentsInChildren<Bullet>());
+        }
+    }
+
+    /// <summary>
     /// The bullet takes its damage from the owner's base AtkDamage, not the AttackDamage override.
     /// Direction is normalized, so Speed alone sets the pace.
     /// </summary>
@@ -145,6 +156,15 @@ public class Bullet : InGameObject, ICanAttack
     {
         GameManager.Instance.CreateArrowBrokenEffect(Position, VisualHeight);
         DestroySelf();
+    }
+
+    /// <summary>
+    /// 被抢走：移到pos，归新主人
+    /// </summary>
+    public void BeChangeOwner(Vector2 pos, BaseCharacter newOwner)
+    {
+        Position = pos;
+        Owner = newOwner;
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using Evterel;
 using Evterel.Math;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class GameManager : MonoBehaviour
@@ -137,6 +138,8 @@ public class GameManager : MonoBehaviour
 
     private void Start()
     {
+        MainData.LoadAllLevelData(Resources.Load<TextAsset>(MainData.AllLevelDataPath).bytes);
+        MainData.CheckAllData();
         PreloadAllGameAssets();
     }
 
@@ -1161,7 +1164,7 @@ public class GameManager : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             foreach (var bullet in bullets)
             {
-                bullet.Slash();
+                bullet.DidBeSlashed();
             }
         }
 
