@@ -88,7 +88,7 @@ public static class Program
     {
         var ui = GameUI.Instance;
         var p = gm.MyPlayer;
-        Console.WriteLine($"t={Time.time:F1} level={RoundData.Level} wave={gm.Wave} period={RoundData.LevelPeriod} enemies={gm.EnemyCharacters.FindAll(e => e).Count}"
+        Console.WriteLine($"t={Time.time:F1} level={RoundData.Level} wave={gm.Wave} period={RoundData.LevelPeriod} enemies={string.Join(" ", gm.EnemyCharacters.FindAll(e => e).ConvertAll(e => e.Id + "@" + e.Position))}"
             + $" hp={ui.HpBar.Hp}/{ui.HpBar.Max} pos={(p ? p.Position.ToString() : "-")} score={RoundData.Score} kills={ui.KillCountPad.Kills}"
             + $" combo={RoundData.Combo} power={RoundData.SuperAtkPower} dabaojian={RoundData.DabaojianLevel} paused={GameManager.IsPause}");
     }

@@ -12,9 +12,8 @@ public static class Scene
         {
             for (int b = 0; b < 32; b++) Physics2D.IgnoreLayerCollision(a, b);
         }
-        // Bullets touch both sides' bodies; pickables touch the player only.
+        // Bullets and pickables touch the player's body only.
         Physics2D.IgnoreLayerCollision(Bullet.LayerID, BaseCharacter.PlayerDefenseLayerID, false);
-        Physics2D.IgnoreLayerCollision(Bullet.LayerID, BaseCharacter.EnemyDefenseLayerID, false);
         Physics2D.IgnoreLayerCollision(12, BaseCharacter.PlayerDefenseLayerID, false);
 
         var root = new GameObject("MainRoot");
@@ -62,20 +61,20 @@ public static class Scene
         laser.GetComponent<Bullet>().Speed = 0;
         laser.GetComponent<Bullet>().Slashable = false;
 
-        var sword = Enemy<EnemyCharacter>("Sword", 100, BaseCharacter.CharacterTypeEnum.Sword, 3);
-        var bow = Enemy<EnemyCharacter>("Bow", 101, BaseCharacter.CharacterTypeEnum.Bow, 2);
+        var sword = Enemy<EnemyCharacter>("Sword", 100, BaseCharacter.CharacterTypeEnum.Sword, 1);
+        var bow = Enemy<EnemyCharacter>("Bow", 101, BaseCharacter.CharacterTypeEnum.Bow, 1);
         Arm(bow, new[] { arrow, accelerating }, bow.gameObject.AddComponent<BowmanTrajectory>(), bow.gameObject.AddComponent<WavyTrajectory>());
-        var shield = Enemy<EnemyCharacter>("Shield", 102, BaseCharacter.CharacterTypeEnum.Shield, 5);
+        var shield = Enemy<EnemyCharacter>("Shield", 102, BaseCharacter.CharacterTypeEnum.Shield, 2);
         gm.EnemyCharacterPrefabs = new[] { sword.gameObject, bow.gameObject, shield.gameObject };
 
-        var boss0 = Enemy<EnemyCharacter>("Boss200", 200, BaseCharacter.CharacterTypeEnum.Bow, 20);
+        var boss0 = Enemy<EnemyCharacter>("Boss200", 200, BaseCharacter.CharacterTypeEnum.Bow, 6);
         Arm(boss0, new[] { explosion, circular }, boss0.gameObject.AddComponent<Boss0Trajectory>(), boss0.gameObject.AddComponent<SpiralTrajectory>());
-        var boss1 = Enemy<EnemyCharacter>("Boss201", 201, BaseCharacter.CharacterTypeEnum.Bow, 20);
+        var boss1 = Enemy<EnemyCharacter>("Boss201", 201, BaseCharacter.CharacterTypeEnum.Bow, 6);
         Arm(boss1, new[] { boomerang, laser }, boss1.gameObject.AddComponent<BowmanTrajectory>(), boss1.gameObject.AddComponent<BowmanTrajectory>());
-        var boss2 = Enemy<Boss202>("Boss202", 202, BaseCharacter.CharacterTypeEnum.Sword, 10);
-        var boss3 = Enemy<EnemyCharacter>("Boss203", 203, BaseCharacter.CharacterTypeEnum.Shield, 20);
+        var boss2 = Enemy<Boss202>("Boss202", 202, BaseCharacter.CharacterTypeEnum.Sword, 6);
+        var boss3 = Enemy<EnemyCharacter>("Boss203", 203, BaseCharacter.CharacterTypeEnum.Shield, 6);
         boss3.transform.localPosition = new Vector3(0, 180, 0);
-        var boss4 = Enemy<Boss204>("Boss204", 204, BaseCharacter.CharacterTypeEnum.Shield, 20);
+        var boss4 = Enemy<Boss204>("Boss204", 204, BaseCharacter.CharacterTypeEnum.Shield, 6);
         boss4.transform.localPosition = new Vector3(0, 150, 0);
         gm.BossCharacterPrefabs = new[] { boss0.gameObject, boss1.gameObject, boss2.gameObject, boss3.gameObject, boss4.gameObject };
 

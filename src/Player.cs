@@ -53,7 +53,6 @@ public class Player : BaseCharacter
             return;
         }
 
-        Debug.Log("H1DBG hurt by " + attacker + " " + attackSource + " at " + Position);
         int damage = attacker.AttackDamage;
         int absorbed = Mathf.Min(damage, _leizhangAbsorbLeft);
         _leizhangAbsorbLeft -= absorbed;
