@@ -55,7 +55,7 @@ public static class Program
                     for (int i = 1; i <= frames; i++)
                     {
                         EngineHost.Step(1 / 60f);
-                        if (i % 60 == 0) Status(gm);
+                        if (i % 60 == 0 || i == frames) Status(gm);
                     }
                     break;
                 case "press":
@@ -89,7 +89,8 @@ public static class Program
         var ui = GameUI.Instance;
         var p = gm.MyPlayer;
         Console.WriteLine($"t={Time.time:F1} level={RoundData.Level} wave={gm.Wave} period={RoundData.LevelPeriod} enemies={string.Join(" ", gm.EnemyCharacters.FindAll(e => e).ConvertAll(e => e.Id + "@" + e.Position))}"
+            + $" items={string.Join(" ", Array.ConvertAll(gm.GameContainer.GetComponentsInChildren<PickableItem>(), i => i.ContentId + "@" + i.GetComponent<InGameObject>().Position))}"
             + $" hp={ui.HpBar.Hp}/{ui.HpBar.Max} pos={(p ? p.Position.ToString() : "-")} score={RoundData.Score} kills={ui.KillCountPad.Kills}"
-            + $" combo={RoundData.Combo} power={RoundData.SuperAtkPower} dabaojian={RoundData.DabaojianLevel} paused={GameManager.IsPause}");
+            + $" night={gm.BgNight.GetComponent<SpriteRenderer>().color.a:F1} combo={RoundData.Combo} power={RoundData.SuperAtkPower} dabaojian={RoundData.DabaojianLevel} paused={GameManager.IsPause}");
     }
 }

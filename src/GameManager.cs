@@ -1119,7 +1119,7 @@ public class GameManager : MonoBehaviour
     /// <returns></returns>
     IEnumerator SuperAtkOnEnemyCoroutine(bool cameraEffect)
     {
-        foreach (var enemyCharacter in EnemyCharacters)
+        foreach (var enemyCharacter in EnemyCharacters.ToArray())
         {
             // The sweep moves at 800 units per second: an enemy 200 units away is hit after 0.25
             // seconds, but one whose delay leaves under 0.05 seconds of the 0.3 or 0.5 second

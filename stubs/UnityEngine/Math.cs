@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's math types (outside code, not the real engine): only the members the game calls.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -135,21 +136,9 @@ namespace UnityEngine
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Min(params float[] values)
-        {
-            float m = values.Length > 0 ? values[0] : 0;
-            foreach (var v in values) m = v < m ? v : m;
-            return m;
-        }
+        public static float Min(params float[] values) { return values.Min(); }
         public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static float Max(params float[] values)
-        {
-            float m = values.Length > 0 ? values[0] : 0;
-            foreach (var v in values) m = v > m ? v : m;
-            return m;
-        }
+        public static float Max(params float[] values) { return values.Max(); }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
