@@ -55,11 +55,13 @@ public static class Scene
         var accelerating = BulletPrefab<AcceleratingBullet>("AcceleratingBullet");
         var circular = BulletPrefab<CircularBullet>("CircularBullet");
         var boomerang = BulletPrefab<BoomerangBullet>("BoomerangBullet");
+        boomerang.GetComponent<BoomerangBullet>().Decceleration = 100;
         var explosion = BulletPrefab<ExplosionBullet>("ExplosionBullet");
         explosion.GetComponent<ExplosionBullet>().SubBulletPrefab = arrow;
         var laser = BulletPrefab<LaserBullet>("LaserBullet", box: true);
         laser.GetComponent<Bullet>().Speed = 0;
         laser.GetComponent<Bullet>().Slashable = false;
+        laser.GetComponent<Bullet>().Penetrable = true;
 
         var sword = Enemy<EnemyCharacter>("Sword", 100, BaseCharacter.CharacterTypeEnum.Sword, 1);
         var bow = Enemy<EnemyCharacter>("Bow", 101, BaseCharacter.CharacterTypeEnum.Bow, 1);
