@@ -149,9 +149,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public string sortingLayerName = "Default";
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
@@ -174,7 +172,6 @@ namespace UnityEngine
 
         public void ResetTrigger(string name) { Triggers.Remove(name); }
         public void SetInteger(string name, int value) { _integers[name] = value; }
-        public int GetInteger(string name) { return _integers.TryGetValue(name, out var v) ? v : 0; }
     }
 
     public class AudioClip : Object
@@ -188,10 +185,8 @@ namespace UnityEngine
     /// <summary>Keeps the clips it was asked to play; makes no sound.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         [NonSerialized] public readonly List<AudioClip> Played = new List<AudioClip>();
 
-        public void Play() { Played.Add(clip); }
         public void PlayOneShot(AudioClip audioClip) { Played.Add(audioClip); }
     }
 

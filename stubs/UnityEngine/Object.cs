@@ -11,9 +11,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class HideInInspector : Attribute { }
-
     public class Object
     {
         [NonSerialized] internal bool _destroyed;
@@ -226,16 +223,12 @@ namespace UnityEngine
             return EngineHost.AllObjects.FirstOrDefault(go => go.IsLive && go.name == name);
         }
 
-        /// <summary>Calls the named method, with the argument where it takes one, on every behaviour of this object.</summary>
+        /// <summary>Calls the named method with the argument on every behaviour of this object.</summary>
         public void SendMessage(string methodName, object value)
         {
             foreach (var mb in _components.OfType<MonoBehaviour>().ToList())
             {
-                var m = Serialization.FindMethod(mb.GetType(), methodName, 1) ?? Serialization.FindMethod(mb.GetType(), methodName, 0);
-                if (m != null)
-                {
-                    m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { value } : null);
-                }
+                EngineHost.Send(mb, methodName, value);
             }
         }
     }
@@ -331,11 +324,6 @@ namespace UnityEngine
             _coroutines.RemoveAll(c => c.Name == methodName);
         }
 
-        public void StopAllCoroutines()
-        {
-            _coroutines.Clear();
-        }
-
         /// <summary>Runs the routine to its next yield and records when it wants to go on.</summary>
         internal void Advance(CoroutineState state)
         {
@@ -363,11 +351,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             _invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName));
-        }
-
-        public void CancelInvoke()
-        {
-            _invokes.Clear();
         }
     }
 

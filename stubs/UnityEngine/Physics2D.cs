@@ -36,7 +36,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         /// <summary>The four corners in world space.</summary>
         internal Vector2[] Corners
@@ -69,8 +69,7 @@ namespace UnityEngine
 
         private static IEnumerable<Collider2D> ActiveColliders()
         {
-            return EngineHost.AllObjects.ToList().Where(go => go.IsLive)
-                .SelectMany(go => go._components.OfType<Collider2D>()).Where(c => c.Active);
+            return EngineHost.AllObjects.ToList().SelectMany(go => go._components.OfType<Collider2D>()).Where(c => c.Active);
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)

@@ -73,8 +73,6 @@ namespace UnityEngine
             if (value != null) value._children.Add(this);
         }
 
-        public int childCount { get { return _children.Count; } }
-
         public Transform GetChild(int index) { return _children[index]; }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -92,8 +90,6 @@ namespace UnityEngine
             return new Vector3((v.x * Mathf.Cos(a) - v.y * Mathf.Sin(a)) / localScale.x,
                 (v.x * Mathf.Sin(a) + v.y * Mathf.Cos(a)) / localScale.y, v.z / localScale.z);
         }
-
-        internal float WorldAngleDegrees { get { return WorldAngle; } }
 
         public IEnumerator GetEnumerator()
         {
