@@ -158,7 +158,6 @@ public class CombatTests
         Assert.InRange(Time.time - f, 1.45f, 1.55f);
     }
 
-    static T[] All<T>() => GameManager.Instance.GameContainer.GetComponentsInChildren<T>();
 
     [Fact]
     public void J5_BowBulletsHurtPlayerNotOwnSide()
@@ -168,15 +167,15 @@ public class CombatTests
         var e = gm.RespawnEnemyAtRandomPos(1);
         e.Position = e.TargetPos = new Vector2(250, 0);
         e.TargetCharacter = p;
-        RoundSetup.Until(() => All<Bullet>().Length > 0);
-        var arrow = All<Bullet>().Single();
+        RoundSetup.Until(() => World.All<Bullet>().Length > 0);
+        var arrow = World.All<Bullet>().Single();
         e.BeAttacked(arrow, Src.Bullet);
         Assert.Equal(1, e.Hp);
         RoundSetup.Until(() => p.Hp < 100);
         Assert.Equal(90, GameUI.Instance.HpBar.Hp);
         Assert.False(arrow);
-        RoundSetup.Until(() => All<AcceleratingBullet>().Length > 0);
-        var b = All<AcceleratingBullet>()[0];
+        RoundSetup.Until(() => World.All<AcceleratingBullet>().Length > 0);
+        var b = World.All<AcceleratingBullet>()[0];
         b.Owner = p;
         int hp = p.Hp;
         p.BeAttacked(b, Src.Bullet);
@@ -189,13 +188,13 @@ public class CombatTests
 
     static List<Vector2> Shots(EnemyCharacter e, float secs, System.Type type)
     {
-        var seen = new HashSet<Bullet>(All<Bullet>());
+        var seen = new HashSet<Bullet>(World.All<Bullet>());
         var r = new List<Vector2>();
         float t0 = Time.time;
         e.Attack(Vector2.right);
         for (int i = 0; i <= secs / World.Frame; i++)
         {
-            r.AddRange(All<Bullet>().Where(b => seen.Add(b) && b.GetType() == type).Select(b => new Vector2(Time.time - t0, Deg(b.Direction, Vector2.right))));
+            r.AddRange(World.All<Bullet>().Where(b => seen.Add(b) && b.GetType() == type).Select(b => new Vector2(Time.time - t0, Deg(b.Direction, Vector2.right))));
             World.Run(World.Frame);
         }
         return r;
@@ -236,7 +235,7 @@ public class CombatTests
         var bow = gm.RespawnEnemyAtRandomPos(1);
         bow.Position = bow.TargetPos = new Vector2(-400, -100);
         bow.Attack(-Vector2.right);
-        var arrow = All<Bullet>().Single();
+        var arrow = World.All<Bullet>().Single();
         RoundSetup.Until(() => arrow.Position.x < -480);
         Assert.Equal(-100, arrow.Position.y);
         Assert.False(arrow.collider2D.enabled);
@@ -247,7 +246,7 @@ public class CombatTests
         World.Run(0.1f);
         Assert.False(arrow);
         bow.Attack(Vector2.right);
-        var b = All<AcceleratingBullet>().Single();
+        var b = World.All<AcceleratingBullet>().Single();
         World.Run(1f);
         Assert.Equal(300, b.Speed, 0);
         b.Speed = 590;
@@ -264,16 +263,16 @@ public class CombatTests
         var t = boss.GetComponent<Boss0Trajectory>();
         t.ArrowTeamNumber = t.ArrowEveryTeamNumber = 1;
         boss.Attack(new Vector2(0.6f, 0.8f));
-        var x = All<ExplosionBullet>().Single();
+        var x = World.All<ExplosionBullet>().Single();
         float t0 = Time.time;
         var at = x.Position;
         RoundSetup.Until(() => { if (x) at = x.Position; return !x; });
         Assert.InRange(Time.time - t0, 2f, 2.04f);
-        var subs = All<Bullet>().Where(b => b.GetType() == typeof(Bullet)).ToList();
+        var subs = World.All<Bullet>().Where(b => b.GetType() == typeof(Bullet)).ToList();
         Assert.Equal(Enumerable.Range(0, 8).Select(i => (i - 3.5) * 45), subs.Select(b => System.Math.Round(Deg(b.Direction, x.Direction) * 2) / 2));
         Assert.All(subs, b => Assert.True(Vector2.Distance(at, b.Position) < 1 && b.Owner == boss));
         boss.Attack(Vector2.right);
-        var c = All<CircularBullet>().Single();
+        var c = World.All<CircularBullet>().Single();
         World.Run(1f);
         Assert.Equal(-99 - 200 / 960f * Mathf.Rad2Deg, Deg(c.Direction, Vector2.right), 0);
     }
@@ -286,7 +285,7 @@ public class CombatTests
         boss.TargetCharacter = null;
         boss.Position = boss.TargetPos = new Vector2(-300, 100);
         boss.Attack(Vector2.right);
-        var b = All<BoomerangBullet>().Single();
+        var b = World.All<BoomerangBullet>().Single();
         Vector2 at = b.Position, start = at;
         float far = 0;
         RoundSetup.Until(() => { if (b) { at = b.Position; far = Mathf.Max(far, at.x - start.x); } return !b; });
@@ -301,7 +300,7 @@ public class CombatTests
         boss.Attack(-Vector2.up);
         p.Position = p.TargetPos = new Vector2(0, -150);
         boss.Attack(Vector2.right);
-        var l = All<LaserBullet>().Last();
+        var l = World.All<LaserBullet>().Last();
         var box = l.GetComponent<BoxCollider2D>();
         World.Run(2f);
         Assert.Equal(new Vector2(960, 40), box.size);

@@ -10,19 +10,10 @@ public class DataTests
 {
     internal static void Unset(Type t, string field) => t.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 
-    internal static List<string> Problems(Action a)
-    {
-        var logs = new List<string>();
-        Application.LogCallback cb = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) logs.Add(t + ":" + m); };
-        Application.logMessageReceived += cb;
-        try { a(); } finally { Application.logMessageReceived -= cb; }
-        return logs;
-    }
-
     [Fact]
     public void J16_ShippedDataLoadedAtStartAndPassesCheck()
     {
-        Assert.Empty(Problems(() => World.Build()));
+        Assert.Empty(World.Errors(() => World.Build()));
         Assert.Equal(4, MainData.LevelDataList.Count);
         Assert.Equal("", MainData.CheckAllLevelData(MainData.LevelDataList));
     }
@@ -45,7 +36,7 @@ public class DataTests
                 new WaveData { EnemyNumberThisTeam = 1, EnemyTypeThisTeamList = { 100 } } } },
         };
         MainData.LevelDataList = bad;
-        var logs = Problems(() => World.Run(World.Frame));
+        var logs = World.Errors(() => World.Run(World.Frame));
         Assert.Same(bad, MainData.LevelDataList);
         Assert.Equal(2, logs.Count);
         Assert.StartsWith("Exception:", logs[0]);
@@ -65,7 +56,7 @@ public class DataTests
         ForeverDataHolder.ForeverData.BuffLevelList[3] = 2;
         Assert.Equal((30f, 80f), (MainData.GetDurationOfBuff(3), MainData.GetNumberOfBuff(3, 0)));
         ForeverDataHolder.ForeverData.BuffLevelList[0] = 4;
-        Assert.Contains("BuffID:0等级4", Assert.Single(Problems(MainData.CheckAllData)));
+        Assert.Contains("BuffID:0等级4", Assert.Single(World.Errors(MainData.CheckAllData)));
     }
 
     [Fact]

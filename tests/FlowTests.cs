@@ -21,7 +21,7 @@ public class FlowTests
         p.BeAttacked(foe, AttackSourceEnum.Slash);
         Assert.Equal(StateEnum.Die, p.State);
         Assert.Equal(0.1f, Time.timeScale, 4);
-        Assert.Equal(new[] { 1000, 1002, 1003, 1101, 1101, 1200, 1200 }, ItemTests.Items(gm).Select(i => i.ContentId).OrderBy(i => i));
+        Assert.Equal(new[] { 1000, 1002, 1003, 1101, 1101, 1200, 1200 }, World.All<PickableItem>().Select(i => i.ContentId).OrderBy(i => i));
         Assert.Equal((0, 0), (p.AnqiShooter.Count, RoundData.DabaojianLevel));
         World.Run(0.95f);
         Assert.Equal(0.1f, Time.timeScale, 4);

@@ -14,8 +14,6 @@ public class ItemTests
         return e;
     }
 
-    internal static PickableItem[] Items(GameManager gm) => gm.GameContainer.GetComponentsInChildren<PickableItem>();
-
     static Bullet Shot(GameManager gm, BaseCharacter owner, float x, float y, bool slashable)
     {
         var b = PrefabHelper.InstantiateAndReset<Bullet>(gm.EnemyCharacterPrefabs[1].GetComponent<EnemyCharacter>().BulletPrefabs[0], gm.GameContainer);
@@ -56,9 +54,9 @@ public class ItemTests
         Random.seed = 3;
         var counts = Enumerable.Range(0, 40).Select(_ =>
         {
-            int before = Items(gm).Length;
+            int before = World.All<PickableItem>().Length;
             gm.DropItem(1300, new Vector2(-300, 0));
-            return Items(gm).Length - before;
+            return World.All<PickableItem>().Length - before;
         }).Distinct().OrderBy(n => n);
         Assert.Equal(new[] { 2, 3, 4, 5 }, counts);
         Assert.Null(gm.DropItem(1650, Vector2.zero));

@@ -34,16 +34,6 @@ public static class RoundSetup
         while (e.State != BaseCharacter.StateEnum.Die) e.BeAttacked(GameManager.Instance.MyPlayer, Src.SuperAtk);
     }
 
-    public static List<string> Errors(System.Action run)
-    {
-        var r = new List<string>();
-        Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) r.Add(m); };
-        Application.logMessageReceived += log;
-        try { run(); }
-        finally { Application.logMessageReceived -= log; }
-        return r;
-    }
-
     public static void Until(System.Func<bool> done)
     {
         for (int i = 0; i < 600 && !done(); i++) World.Run(World.Frame);
@@ -88,7 +78,7 @@ public class RoundTests
         var ms = new System.IO.MemoryStream();
         ProtoBuf.Serializer.Serialize(ms, data);
         Resources.Register(MainData.AllLevelDataPath, new TextAsset(ms.ToArray()));
-        var errors = RoundSetup.Errors(() =>
+        var errors = World.Errors(() =>
         {
             World.Run(World.Frame);
             gm.RestartGame();
@@ -122,7 +112,7 @@ public class RoundTests
         Assert.Equal(2, GameUI.Instance.PassedLevel);
         World.Run(3f);
         Assert.Equal(102, gm.EnemyCharacters.Single().Id);
-        Assert.Empty(RoundSetup.Errors(() =>
+        Assert.Empty(World.Errors(() =>
         {
             RoundSetup.KillAll();
             World.Run(6f);
@@ -161,7 +151,7 @@ public class RoundTests
         Assert.True(GameUI.Instance.BossWarningShown);
         World.Run(1.8f);
         Assert.Empty(gm.EnemyCharacters);
-        var errors = RoundSetup.Errors(() => World.Run(0.1f));
+        var errors = World.Errors(() => World.Run(0.1f));
         Assert.Equal(new[] { 100, 100, 202, 204 }, gm.EnemyCharacters.Select(e => e.Id));
         Assert.All(gm.EnemyCharacters.Take(3), e => Assert.True(e.Position.magnitude <= 160));
         Assert.Equal(new Vector2(0, 150), gm.EnemyCharacters[3].Position);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -37,6 +38,20 @@ public static class World
         {
             EngineHost.Step(Frame);
         }
+    }
+
+    /// <summary>The T components now under the game container.</summary>
+    public static T[] All<T>() => GameManager.Instance.GameContainer.GetComponentsInChildren<T>();
+
+    /// <summary>Errors and exceptions logged while the action runs, each as "Type:message".</summary>
+    public static List<string> Errors(Action run)
+    {
+        var logs = new List<string>();
+        Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) logs.Add(t + ":" + m); };
+        Application.logMessageReceived += log;
+        try { run(); }
+        finally { Application.logMessageReceived -= log; }
+        return logs;
     }
 
     public static void Press(float x, float y)
