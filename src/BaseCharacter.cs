@@ -186,7 +186,7 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
     /// </summary>
     public bool IsInvincible
     {
-        get { return Time.time <= InvincibleUntil; }
+        get { return GameManager.GameTime <= InvincibleUntil; }
     }
 
     /// <summary>
@@ -496,8 +496,8 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
     }
 
     /// <summary>
-    /// Only ever extends invincibility. A shorter call never cuts an existing window. This uses
-    /// GameTime, while IsInvincible compares against Time.time.
+    /// Only ever extends invincibility. A shorter call never cuts an existing window. This and
+    /// IsInvincible both use GameTime.
     /// </summary>
     public void BecomeInvicibleFor(float time)
     {

@@ -208,6 +208,7 @@ public class GameManager : MonoBehaviour
     private void ResumeFromPanel()
     {
         IsPause = false;
+        _lastRealTime = Time.realtimeSinceStartup;
         // Resuming sets the time scale again from whatever slow motion effects are still active,
         // instead of forcing it to 1.
         UpdateTimeScaleEffect();

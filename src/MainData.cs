@@ -594,7 +594,7 @@ public static class MainData
             // run only after every earlier check has passed.
             if (string.IsNullOrEmpty(errors))
             {
-                for (var bi = 1000; bi < 1003; bi++) //检查可升级项目列表里3个无双级别
+                for (var bi = 1000; bi < 1004; bi++) //检查可升级项目列表里4个无双级别
                 {
                     var pi = UpgradableItemList.Find(x => x.Id == bi);
                     if (pi == null)
