@@ -1,4 +1,3 @@
-using AnimationOrTween;
 using UnityEngine;
 
 namespace AnimationOrTween
