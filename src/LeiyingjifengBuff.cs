@@ -12,7 +12,7 @@ public class LeiyingjifengBuff : BaseBuff
 	{
 		// Any previous effect is removed first so effects with the same key do not stack.
 		GameManager.Instance.IsInLeiyingjifengState = true;
-		// 2.97. 如果场上有则移除之前的雷影疾风效果
+		// 如果场上有则移除之前的雷影疾风效果
 		GameManager.RemoveTimeScaleEffect("Leiyingjifeng");
 
         // Slows the world to 0.1 indefinitely while the player runs at 10×, which gives the player

@@ -54,7 +54,7 @@ public static class MainData
     /// to BishaDamages.
     /// </summary>
     public class UpgradableItem{
-        public int Id;/// <summary>
+        /// <summary>
         /// 0血药瓶
         /// 1加速药瓶
         /// 2伤害药瓶
@@ -65,6 +65,7 @@ public static class MainData
         /// 1002风舞Buff
         /// 1003虎啸Buff
         /// </summary>
+        public int Id;
         public List<LevelInfo> LevelInfoList;
         public class LevelInfo{
             /// <summary>
@@ -487,7 +488,7 @@ public static class MainData
     /// problem otherwise. A level without waves gets a single message, and its waves are not
     /// examined. Numbers in the messages start at 1.
     /// </summary>
-    public static string CheckAllLevelData(List<Assets.Scripts.Data.Proto.LevelData> levelDataList)
+    public static string CheckAllLevelData(List<LevelData> levelDataList)
     {
         var r = string.Empty;
         for (var i = 0; i < levelDataList.Count; i++)
@@ -642,20 +643,20 @@ public static class MainData
                     var pi = UpgradableItemList.Find(x => x.Id == 2000);
                     if (pi == null)
                     {
-                        errors += $"没有ID为{2000}的可升级项目数据\n";
+                        errors += "没有ID为2000的可升级项目数据\n";
                     }
                     else
                     {
                         if (pi.LevelInfoList.Count != BishaDamages.Length)//必须为每一个BUFF档次写购买价格
                         {
-                            errors += $"必杀-{2000}的策划级数据LevelInfoList长度与级数不一致\n";
+                            errors += "必杀-2000的策划级数据LevelInfoList长度与级数不一致\n";
                         }
                         for (var ii = 0; ii < pi.LevelInfoList.Count; ii++)
                         {
                             var fr = pi.LevelInfoList[ii];
                             if (fr.UpgradeCost < 0)
                             {
-                                errors += $"可升级项目{2000}的第{ii}级升级价格为负\n";
+                                errors += $"可升级项目2000的第{ii}级升级价格为负\n";
                             }
                         }
                     }

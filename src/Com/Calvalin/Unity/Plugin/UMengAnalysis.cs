@@ -24,7 +24,7 @@ namespace Com.Calvalin.Unity.Plugin {
 				return;
 			}
 			if (dic == null) {
-				dic = (new Dictionary<string, object> ());
+				dic = new Dictionary<string, object> ();
 			}
 			string jsonStr = "{}";
 			try {
@@ -59,7 +59,7 @@ namespace Com.Calvalin.Unity.Plugin {
 				return;
 			}
 			if (dic == null){
-				dic = (new Dictionary<string, object>());
+				dic = new Dictionary<string, object>();
 			}
 			string jsonStr = "{}";
 			try {
