@@ -116,7 +116,7 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
     public Vector2 Direction;   // 朝向
     private StateEnum _lastState;
 
-    protected float _freeStartTime;
+    protected float _freezeStartTime;
 
     private FaceDirectionEnum _lastFaceDirection;
     public FaceDirectionEnum FaceDirection;
@@ -327,7 +327,7 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
         }
         // Freeze uses Time.time while Respawning uses GameManager.GameTime, so the two timers do
         // not share a clock.
-        if (State == StateEnum.Freeze && (Time.time - _freeStartTime > AtkFreezedTime))
+        if (State == StateEnum.Freeze && (Time.time - _freezeStartTime > AtkFreezedTime))
         {
             State = StateEnum.Stand;
         }
@@ -378,8 +378,7 @@ public abstract class BaseCharacter : InGameObject, ICanAttack
                     if (_curSprintSampleT < 1)
                     {
                         float sampleValue = SprintDisplacementByTime.Evaluate(_curSprintSampleT);
-                        Vector2 pos = Vector2.Lerp(_curSprintStartPos, TargetPos, sampleValue);
-                        Position = pos;
+                        Position = Vector2.Lerp(_curSprintStartPos, TargetPos, sampleValue);
                     }
                     else
                     {

@@ -84,6 +84,6 @@ public class EnemyCharacter : BaseCharacter
     {
         base.DidFinishAttack();
         State = StateEnum.Freeze;
-        _freeStartTime = Time.time;
+        _freezeStartTime = Time.time;
     }
 }

@@ -432,8 +432,7 @@ public class GameManager : MonoBehaviour
                     //除了海水怪，都在门口中出现
                     if (3 <= index && index <= 5)
                     {
-                        var gos = characterPrefab.transform.localPosition;
-                        enemyCharacter.Position = (Vector2)gos;
+                        enemyCharacter.Position = characterPrefab.transform.localPosition;
                     }
                     else
                     {
@@ -851,9 +850,7 @@ public class GameManager : MonoBehaviour
                     && MyPlayer.AtkCooldown
                     )
                 {
-                    Vector2 targetPos = CurrentMouseStdPos;
-                    Vector2 direction = MyPlayer.Direction;
-                    MyPlayer.Attack(direction);
+                    MyPlayer.Attack(MyPlayer.Direction);
 
                 }
 
