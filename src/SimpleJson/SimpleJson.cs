@@ -3,9 +3,8 @@ using System;
 namespace SimpleJson
 {
     /// <summary>
-    /// Enums
+    /// The type of the value a value node holds.
     /// </summary>
-    /// 
     public enum ValueType
     {
         Null,
