@@ -17,7 +17,7 @@ public class LeiyingjifengBuff : BaseBuff
 
         // Slows the world to 0.1 indefinitely while the player runs at 10×, which gives the player
         // roughly normal perceived speed. _EndEffect removes the slowdown.
-        GameManager.AddTimeScaleEffectWithStdDuration(0.1f, float.PositiveInfinity, "Leiyingjifeng");
+        GameManager.AddTimeScaleEffectWithStdDuration(GameManager.LeiyingjifengTimeScale, float.PositiveInfinity, "Leiyingjifeng");
 
 		Player thePlayer = GameManager.Instance.MyPlayer;
 		thePlayer.TimeScale = 10;
